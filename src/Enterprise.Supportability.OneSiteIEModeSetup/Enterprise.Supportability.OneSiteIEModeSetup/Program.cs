@@ -23,7 +23,7 @@ namespace OneSiteIEModePolicySetup
         {
             try
             {
-                bool update = false;
+                bool siteListCustomized = false;
                 RegistryKey registryKeyLocalMachine = RegistryKey.OpenBaseKey
                 (RegistryHive.LocalMachine, RegistryView.Registry64);
                 RegistryKey registryKeyForUpdate = registryKeyLocalMachine.OpenSubKey(edgeRegistryPath, true);
@@ -43,10 +43,10 @@ namespace OneSiteIEModePolicySetup
                     internetExplorerIntegrationSiteList).ToString()
                     != internetExplorerIntegrationSiteListValue)
                 {
-                    update = true;
+                    siteListCustomized = true;
                 }
 
-                if (!update)
+                if (!siteListCustomized)
                 {
                     registryKeyForUpdate.SetValue(internetExplorerIntegrationLevel, internetExplorerIntegrationLevelValue,
                     RegistryValueKind.DWord);
