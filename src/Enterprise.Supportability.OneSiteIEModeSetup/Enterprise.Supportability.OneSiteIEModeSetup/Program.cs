@@ -5,7 +5,7 @@ namespace OneSiteIEModePolicySetup
 {
     static class Program
     {
-        // Edge's registry key for edgeRegistryPath
+        // Edge's policy registry key
         // Opting in to IE compatibility via site lists
         // https://learn.microsoft.com/en-us/deployedge/edge-learnmore-ie-compatibility-policies
         private const string edgeRegistryPath = @"SOFTWARE\Policies\Microsoft\Edge";
